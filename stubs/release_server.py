@@ -4,13 +4,13 @@ import os, sys
 from http.server import BaseHTTPRequestHandler, HTTPServer
 from urllib.parse import urlparse, parse_qs
 
-HERE = os.path.join(os.path.dirname(os.path.abspath(__file__)), "definitions")
+DEFINITIONS = os.path.join(os.path.dirname(os.path.abspath(__file__)), "definitions")
 
 
 class Handler(BaseHTTPRequestHandler):
     def do_GET(self):
         ids = parse_qs(urlparse(self.path).query).get("definitionId", [""])
-        path = os.path.join(HERE, os.path.basename(ids[0]) + ".json")
+        path = os.path.join(DEFINITIONS, os.path.basename(ids[0]) + ".json")
         if not os.path.isfile(path):
             self.send_error(404)
             return
