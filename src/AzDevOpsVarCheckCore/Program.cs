@@ -37,8 +37,6 @@ namespace AzDevOpsVarCheckCore
             {
                 try
                 {
-                    var varCount = o["environments"][i]["variables"].Count();
-
                     System.Collections.Generic.IList<string> keys =
                         JObject.Parse(o["environments"][i]["variables"].ToString()).Properties().Select(p => p.Name).ToList();
 
