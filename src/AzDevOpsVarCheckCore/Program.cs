@@ -18,7 +18,7 @@ namespace AzDevOpsVarCheckCore
             var request = new RestRequest(Method.GET);
             IRestResponse response = restClient.Execute(request);
             var o = JObject.Parse(response.Content);
-            Console.WriteLine("Processing {0} environments", o["environments"].Count().ToString());
+            Console.WriteLine("Processing {0} environments", o["environments"].Count());
             int envCount = o["environments"].Count();
             var overallVariables = new System.Collections.Generic.List<string>();
             for (int i=0; i<envCount; i++)
@@ -27,7 +27,7 @@ namespace AzDevOpsVarCheckCore
                         JObject.Parse(o["environments"][i]["variables"].ToString()).Properties().Select(p => p.Name).ToList();
                 for (int j=0; j<keys.Count(); j++)
                 {
-                    if (!overallVariables.Contains(keys[j].ToString())) { overallVariables.Add(keys[j].ToString()); }
+                    if (!overallVariables.Contains(keys[j])) { overallVariables.Add(keys[j]); }
                 }
             }
 
